@@ -43,8 +43,7 @@ internal class ValvaVelUIServerResources
 			{
 				// The base name must match the embedded .resources name in this assembly, or every
 				// string property throws MissingManifestResourceException.
-				var temp = new ResourceManager("ValvaVelUIServerResources", typeof(ValvaVelUIServerResources).Assembly);
-				resourceMan = temp;
+				resourceMan = new ResourceManager("ValvaVelUIServerResources", typeof(ValvaVelUIServerResources).Assembly);
 			}
 			return resourceMan;
 		}

@@ -66,14 +66,10 @@ namespace ConnectedDesktopUI
 						&& loadData.LoadStatus != ExternalResourceLoadStatus.ResourceAlreadyCurrent)
 				{
 					// A non-link load content is reported as an unknown error.
-					if (loadData.GetLoadContent() is LinkLoadContent)
+					if (loadData.GetLoadContent() is LinkLoadContent loadContent)
 					{
-						LinkLoadContent loadContent = loadData.GetLoadContent() as LinkLoadContent;
-						if (loadContent != null)
-						{
-							LinkLoadResult result = loadContent.GetLinkLoadResult();
-							resultStr = ValvaVelUIUtils.GetLinkLoadResultTypeStr(result.LoadResult);
-						}
+						LinkLoadResult result = loadContent.GetLinkLoadResult();
+						resultStr = ValvaVelUIUtils.GetLinkLoadResultTypeStr(result.LoadResult);
 					}
 					else
 					{

@@ -232,9 +232,7 @@ namespace ConnectedDesktopUI
 			}
 			else
 			{
-				ContextualHelpType linkType = ContextualHelpType.Url;
-
-				ValvaVelErrorReportDialog dlg = new ValvaVelErrorReportDialog(dialogConfig["title"], dialogConfig["errMsg"], dialogConfig["helpLinkName"], dialogConfig["helpLink"], linkType);
+				ValvaVelErrorReportDialog dlg = new ValvaVelErrorReportDialog(dialogConfig["title"], dialogConfig["errMsg"], dialogConfig["helpLinkName"], dialogConfig["helpLink"], ContextualHelpType.Url);
 
 				// The Revit main window is taken as owner so the dialog stays modal on top of it.
 				Process currentProcess = Process.GetCurrentProcess();
