@@ -19,7 +19,7 @@ namespace ConnectedDesktopUI
 
 		public Result OnStartup(UIControlledApplication application)
 		{
-			// Regiser the UI server
+			// Register the UI server
 			ExternalService externalUIService = ExternalServiceRegistry.GetService(ExternalServices.BuiltInExternalServices.ExternalResourceUIService);
 			// If the UI service cannot be found, the server is not registered and Application
 			// stays null.
@@ -87,12 +87,12 @@ namespace ConnectedDesktopUI
 			}
 		}
 
-		internal static void ReportLinkLoadResult(string msg, string resoucePath)
+		internal static void ReportLinkLoadResult(string msg, string resourcePath)
 		{
 			TaskDialog dlg = new TaskDialog(ValvaVelUIServerResources.LoadingErrorTitle);
 			dlg.MainInstruction = msg;
 			// LoadingError must hold a {0} placeholder; with a null path it formats as empty.
-			dlg.MainContent = String.Format(ValvaVelUIServerResources.LoadingError, resoucePath);
+			dlg.MainContent = String.Format(ValvaVelUIServerResources.LoadingError, resourcePath);
 			dlg.CommonButtons = TaskDialogCommonButtons.Ok;
 			dlg.MainIcon = TaskDialogIcon.TaskDialogIconWarning;
 			// Stops Revit from adding its own prefix to the title.
